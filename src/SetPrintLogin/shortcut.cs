@@ -26,7 +26,7 @@ namespace TSAddinInCSServer
 
                 //Create the shortcut  
                 MyShortcut = (IWshRuntimeLibrary.IWshShortcut)WshShell.CreateShortcut(
-                    SendToPath + @"\" + shname + ".Lnk");
+                    SendToPath + @"\" + shname + ".lnk");
 
                 // Set the properties of shortcut     
                 MyShortcut.TargetPath = (root + @"\pdfwriter.exe");

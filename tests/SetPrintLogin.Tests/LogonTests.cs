@@ -17,7 +17,7 @@ public class LogonTests : IDisposable
     string Channels => Path.Combine(root, "channels");
     string Work => Path.Combine(root, "work");
     string Lpoptions => Path.Combine(Home, ".cups", "lpoptions");
-    string Shortcut(string name) => Path.Combine(Work, "\\" + name + ".Lnk");
+    string Shortcut(string name) => Path.Combine(Work, "\\" + name + ".lnk");
 
     public LogonTests()
     {
@@ -63,6 +63,17 @@ public class LogonTests : IDisposable
         Assert.Equal("Default TSPrint Default\n", File.ReadAllText(Lpoptions));
         Assert.Equal("TSPrint Default", XDocument.Load(Path.Combine(UserKey, "values.xml")).Root!.Elements("value")
             .Single(v => (string?)v.Attribute("name") == "defaultprinter").Value);
+    }
+
+    [Fact]
+    public void LogonWithFileTransferOffTakesTheShortcutsAway()
+    {
+        Channel("TSsend");
+        FileTransfer("1");
+        Logon();
+        FileTransfer("0");
+        Logon();
+        Assert.Empty(Directory.GetFiles(Work));
     }
 
     [Fact]
