@@ -25,7 +25,7 @@ namespace TSPrints
             {
                 citrixsendhandle = WtsApi32.WFVirtualChannelOpen(IntPtr.Zero, -1, "TSPrint");
             }
-            catch (Exception Ex) { citrixexist = false; }
+            catch (Exception) { citrixexist = false; }
 
             if (CheckConection())
             {
@@ -44,7 +44,7 @@ namespace TSPrints
                     	File.Delete(SendToPath + @"\TSPrint Mail Recipient.lnk");
 
                     }
-                    catch (Exception Ex) { }
+                    catch (Exception) { }
                 }
             }
             CheckDefaultPrinter();
@@ -60,7 +60,7 @@ namespace TSPrints
             {
                 citrixsendhandle = WtsApi32.WFVirtualChannelOpen(IntPtr.Zero, -1, "TSPrint");
             }
-            catch (Exception Ex) { citrixexist = false; }
+            catch (Exception) { citrixexist = false; }
         }
 
         //TS is available

@@ -35,7 +35,7 @@ namespace TSAddinInCSServer
                 MyShortcut.IconLocation = root + @"\icons\" + iconname;
                 MyShortcut.Save(); 
             }
-            catch (Exception Ex )
+            catch (Exception)
             {
             }
             
